@@ -180,9 +180,15 @@ namespace KNmBasrgWCF
         {
             Recibir("EjecutarSQL", pDataIN);
             string sentencia = Convert.ToString(pDataIN[0]);
-            pDataOUT = sentencia == "" ? new object[0] : new object[] { sentencia };
-            pStError = sentencia == "" ? "No se recibió la sentencia SQL" : "";
-            return sentencia == "" ? 1 : 0;
+            if (sentencia == "")
+            {
+                pDataOUT = new object[0];
+                pStError = "No se recibió la sentencia SQL";
+                return 1;
+            }
+            pDataOUT = new object[] { sentencia };
+            pStError = "";
+            return 0;
         }
     }
 }
