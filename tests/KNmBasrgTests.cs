@@ -72,6 +72,8 @@ namespace KNmBasrgBD.Tests
             Assert.Equal(new object[] { "ana" }, datos);
             Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana", "" }, out datos, out error));
             Assert.Equal("Usuario y clave son obligatorios", error);
+            host.Abort();
+            Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
         }
 
         [Fact]
