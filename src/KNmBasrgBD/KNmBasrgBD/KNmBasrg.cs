@@ -486,11 +486,7 @@ namespace KNmBasrgBD
             try
             {
                 object[] p_DataIN = (object[])pDataIN;
-                                
-                int i = com.GenerarRMT(p_DataIN);                 
-                
-                return i;
-
+                return com.GenerarRMT(p_DataIN);
             }
             catch (FaultException ex)
             {
